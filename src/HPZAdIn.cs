@@ -346,6 +346,22 @@ namespace IXVEVO.LG.AddIn
 		}
 			
 		
+		/// <summary>
+		/// Connects to the ISMgr server, hands it the device handlers and starts the device-message
+		/// window on a thread of its own, since its Load needs a message loop.
+		/// </summary>
+		private void Init()
+		{
+			m_ISMgr = new CISMgrServClass();
+			m_ISMgr.OnDeviceConnected    += new ISMgrEventHandler(OnDeviceConnected);
+			m_ISMgr.OnDeviceDisconnected += new ISMgrEventHandler(OnDeviceDisconnected);
+			m_ISMgr.OnCameraConnected    += new ISMgrEventHandler(OnCameraConnected);
+
+			Thread formThread = new Thread(delegate() { Application.Run(new HiddenForm()); });
+			formThread.IsBackground = true;
+			formThread.Start();
+		}
+
 		public void OnTimerCallback(object stateinfo)
 		{			
 				
@@ -1092,9 +1108,9 @@ namespace IXVEVO.LG.AddIn
 				string currentLanguage = "default";
 				string path = GetHPIZPath();
 				// The registry path is joined without a separator, so it must end with a
-				// backslash. If no path is found, "res\lg.gstr" is resolved against the current
-				// directory.
-				path = path + "res\\lg.gstr";
+				// backslash. If no path is found, "res\lg.gstr" (res/lg.gstr off Windows) is
+				// resolved against the current directory.
+				path = path + "res" + Path.DirectorySeparatorChar + "lg.gstr";
 				currentLanguage = GetLangAbbreviation();
 				if(!File.Exists(path)) return;
 		
