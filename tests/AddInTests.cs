@@ -229,11 +229,13 @@ public class AddInTests : IDisposable
 		StringWriter trace = new StringWriter();
 		TextWriterTraceListener listener = new TextWriterTraceListener(trace);
 		Trace.Listeners.Add(listener);
-		HiddenForm form = new HiddenForm();
+		HiddenForm form = null;
+		Thread shown = new Thread(delegate() { form = new HiddenForm(); form.Show(); form.Close(); });
+		shown.IsBackground = true;
+		shown.Start();
 		try
 		{
-			form.Show();
-			form.Close();
+			Assert.True(shown.Join(10000));
 		}
 		finally
 		{
