@@ -100,7 +100,7 @@ public class AddInTests : IDisposable
 	[Fact]
 	public void BackgroundWatchOffersNewDriveWithPictures()
 	{
-		string empty = Mount("empty");
+		Mount("empty");
 		string card = Mount("card");
 		LaunchWatch(card);
 		File.WriteAllText(Path.Combine(card, "photo.jpg"), "");
@@ -109,7 +109,7 @@ public class AddInTests : IDisposable
 		Assert.Equal(new object[] { addIn.GetResourceString("DeviceDetected") }, host.HostControl.Dialogs.ToArray());
 		Assert.Equal(card, server.CurrentDriveVolume);
 		Assert.Equal(PicturePage, host.HostControl.Pages[0]);
-		Assert.Equal(card, server.DrivesWithImages);
+		Assert.Equal(card, server.DrivesWithImages); // the empty drive is not listed
 	}
 
 	[Fact]
