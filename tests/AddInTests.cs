@@ -88,22 +88,23 @@ public class AddInTests : IDisposable
 		launch.Start();
 	}
 
-	// Starts the watch with the empty drive listed, and returns once its first scan has dropped it,
-	// so that a picture put on the drive after that is new to the watch.
-	private void LaunchWatch(string emptyDrive)
+	// Starts the watch with an empty drive listed and, once its first scan has dropped it, puts a
+	// picture on that drive, so that the drive is new to the watch; returns the drive.
+	private string WatchNewDrive()
 	{
-		server.DrivesWithImages = emptyDrive;
+		string card = Mount("card");
+		server.DrivesWithImages = card;
 		Launch("background");
 		Assert.True(Until(() => server.DrivesWithImages == ""));
+		File.WriteAllText(Path.Combine(card, "photo.jpg"), "");
+		return card;
 	}
 
 	[Fact]
 	public void BackgroundWatchOffersNewDriveWithPictures()
 	{
 		Mount("empty");
-		string card = Mount("card");
-		LaunchWatch(card);
-		File.WriteAllText(Path.Combine(card, "photo.jpg"), "");
+		string card = WatchNewDrive();
 
 		Assert.True(Until(() => host.HostControl.Pages.Count == 1));
 		Assert.Equal(new object[] { addIn.GetResourceString("DeviceDetected") }, host.HostControl.Dialogs.ToArray());
@@ -252,9 +253,7 @@ public class AddInTests : IDisposable
 	{
 		host.ApplicationInfo.IsForegroundApplication = true;
 		host.HostControl.Answer = 3;
-		string card = Mount("card");
-		LaunchWatch(card);
-		File.WriteAllText(Path.Combine(card, "photo.jpg"), "");
+		string card = WatchNewDrive();
 
 		Assert.True(Until(() => host.HostControl.Dialogs.Count > 0));
 		Assert.Equal(addIn.GetResourceString("DeviceDetected2"), host.HostControl.Dialogs[0]);
@@ -267,9 +266,7 @@ public class AddInTests : IDisposable
 	{
 		host.CurrentExperience.IsFullScreen = true;
 		server.Status = CompleteStatus;
-		string card = Mount("card");
-		LaunchWatch(card);
-		File.WriteAllText(Path.Combine(card, "photo.jpg"), "");
+		string card = WatchNewDrive();
 
 		Assert.True(Until(() => server.DrivesWithImages == card));
 		Assert.False(Until(() => host.HostControl.Dialogs.Count > 0, 1500));
@@ -279,9 +276,7 @@ public class AddInTests : IDisposable
 	public void MalformedStatusShowsNothingAndTheWatchGoesOn()
 	{
 		server.Status = "<Jobs><Job><JobID>9</JobID><Status>Complete</Status></Job>";
-		string card = Mount("card");
-		LaunchWatch(card);
-		File.WriteAllText(Path.Combine(card, "photo.jpg"), "");
+		WatchNewDrive();
 
 		Assert.True(Until(() => host.HostControl.Pages.Count == 1));
 		Assert.Equal(new object[] { addIn.GetResourceString("DeviceDetected") }, host.HostControl.Dialogs.ToArray());
