@@ -1114,58 +1114,60 @@ namespace IXVEVO.LG.AddIn
 				currentLanguage = GetLangAbbreviation();
 				if(!File.Exists(path)) return;
 		
-				TextReader reader = new FileInfo(path).OpenText();
-				string sectionName = "";
-				bool inSection = false;
-				string anyContent = reader.ReadLine();
-				while (anyContent != null) 
+				using(TextReader reader = new FileInfo(path).OpenText())
 				{
-					anyContent = anyContent.Trim();
-					// Lines of two characters or fewer are skipped, so an entry needs at least
-					// "a=b".
-					if(anyContent.Length > 2) 
+					string sectionName = "";
+					bool inSection = false;
+					string anyContent = reader.ReadLine();
+					while (anyContent != null) 
 					{
-						//Starting a new section?
-						if(anyContent[0] == '[')
+						anyContent = anyContent.Trim();
+						// Lines of two characters or fewer are skipped, so an entry needs at least
+						// "a=b".
+						if(anyContent.Length > 2) 
 						{
-							//Already found the language we want, just return
-							if(inSection)
+							//Starting a new section?
+							if(anyContent[0] == '[')
 							{
+								//Already found the language we want, just return
+								if(inSection)
+								{
 								
-								// Reading stops at the first header after the matching section; a
-								// later section with the same name is never read.
-								return;
-							}
+									// Reading stops at the first header after the matching section; a
+									// later section with the same name is never read.
+									return;
+								}
 
-							int index = anyContent.IndexOf(']');
-							if (index > -1) 
-							{
-								sectionName = anyContent.Substring(1, index - 1).Trim().ToUpper();
-							}
-							inSection = false;
-							if(String.Compare(sectionName,currentLanguage,true) == 0) 
-							{ 
-								inSection = true; 
-							}
-						}
-						else 
-						{
-							//Do we want this string
-							if(inSection && anyContent[0] != ';' && anyContent[0] != '#')
-							{
-								int index = anyContent.IndexOf('=');
+								int index = anyContent.IndexOf(']');
 								if (index > -1) 
 								{
-									string name = anyContent.Substring(0, index).Trim().Replace(" ","").ToUpper(); //Strip spaces, make upper case
-									string strValue = anyContent.Substring(index+1).Trim();
+									sectionName = anyContent.Substring(1, index - 1).Trim().ToUpper();
+								}
+								inSection = false;
+								if(String.Compare(sectionName,currentLanguage,true) == 0) 
+								{ 
+									inSection = true; 
+								}
+							}
+							else 
+							{
+								//Do we want this string
+								if(inSection && anyContent[0] != ';' && anyContent[0] != '#')
+								{
+									int index = anyContent.IndexOf('=');
+									if (index > -1) 
+									{
+										string name = anyContent.Substring(0, index).Trim().Replace(" ","").ToUpper(); //Strip spaces, make upper case
+										string strValue = anyContent.Substring(index+1).Trim();
 
-									// A repeated key overwrites the earlier value.
-									strings[name] = strValue;
+										// A repeated key overwrites the earlier value.
+										strings[name] = strValue;
+									}
 								}
 							}
 						}
+						anyContent = reader.ReadLine();
 					}
-					anyContent = reader.ReadLine();
 				}
 			}
 		}

@@ -67,7 +67,7 @@ namespace IXVEVO.LG.AddIn
 			if ((int)m_appMsg == m.Msg)
 			{
 				
-				MessageBox.Show("here");
+				Trace.WriteLine("here");
 				Trace.WriteLine("Device is connected....");
 				return;
 			}

@@ -3,8 +3,10 @@ using System.Collections;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Windows.Forms;
 using HPZISMgr;
 using IXVEVO.LG.AddIn;
 using Microsoft.MediaCenter.AddIn;
@@ -225,13 +227,22 @@ public class AddInTests : IDisposable
 	}
 
 	[Fact]
-	public void HiddenFormRegistersDeviceMessageAndCloses()
+	public void HiddenFormTakesDeviceMessageAndCloses()
 	{
 		StringWriter trace = new StringWriter();
 		TextWriterTraceListener listener = new TextWriterTraceListener(trace);
 		Trace.Listeners.Add(listener);
 		HiddenForm form = null;
-		Thread shown = new Thread(delegate() { form = new HiddenForm(); form.Show(); form.Close(); });
+		uint id = 0;
+		Thread shown = new Thread(delegate()
+		{
+			form = new HiddenForm();
+			form.Show();
+			id = uint.Parse(Regex.Match(trace.ToString(), "HPZ_DEVICE Message Value: (\\d+)").Groups[1].Value);
+			object[] device = { Message.Create(form.Handle, (int)id, IntPtr.Zero, IntPtr.Zero) };
+			typeof(HiddenForm).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, device);
+			form.Close();
+		});
 		shown.IsBackground = true;
 		shown.Start();
 		try
@@ -244,8 +255,8 @@ public class AddInTests : IDisposable
 		}
 
 		Assert.True(form.IsDisposed);
-		Match id = Regex.Match(trace.ToString(), "HPZ_DEVICE Message Value: (\\d+)");
-		Assert.InRange(uint.Parse(id.Groups[1].Value), 0xC000u, 0xFFFFu);
+		Assert.InRange(id, 0xC000u, 0xFFFFu);
+		Assert.Contains("Device is connected", trace.ToString());
 	}
 
 	[Fact]
