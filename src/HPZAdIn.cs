@@ -503,20 +503,20 @@ namespace IXVEVO.LG.AddIn
 		private bool IsUserInMediaFullscreen()
 		{
 			
-			MediaExperience m_oMedaExperience = null;
+			MediaExperience mediaExperience = null;
 
 			try
 			{
-				m_oMedaExperience = m_oHost.CurrentExperience;
+				mediaExperience = m_oHost.CurrentExperience;
 			}
 			catch(Exception e)
 			{
 				m_sException = e.ToString();
 			}
 
-			if(m_oMedaExperience != null)
+			if(mediaExperience != null)
 			{
-				if(m_oMedaExperience.IsFullScreen == true)
+				if(mediaExperience.IsFullScreen == true)
 				{
 					return true;
 				}
@@ -593,14 +593,14 @@ namespace IXVEVO.LG.AddIn
 					             		
 					foreach(string itemFolder in subfolders)
 					{
-						DirectoryInfo directroot  = new DirectoryInfo(itemFolder);
+						DirectoryInfo folderInfo  = new DirectoryInfo(itemFolder);
 				        
 						// A folder with any of these attributes is skipped together with
 						// everything under it.
-						if( ((int)FileAttributes.Hidden     & (int)directroot.Attributes) <= 0
-							&& ((int)FileAttributes.System     & (int)directroot.Attributes) <= 0
-							&& ((int)FileAttributes.Compressed & (int)directroot.Attributes) <= 0
-							&& ((int)FileAttributes.Temporary  & (int)directroot.Attributes) <= 0)
+						if( ((int)FileAttributes.Hidden     & (int)folderInfo.Attributes) <= 0
+							&& ((int)FileAttributes.System     & (int)folderInfo.Attributes) <= 0
+							&& ((int)FileAttributes.Compressed & (int)folderInfo.Attributes) <= 0
+							&& ((int)FileAttributes.Temporary  & (int)folderInfo.Attributes) <= 0)
 						{
 			
 							if(ContainsImagesInFolders(itemFolder) == true)
