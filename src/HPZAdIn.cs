@@ -463,7 +463,7 @@ namespace IXVEVO.LG.AddIn
 									Trace.WriteLine("-------------> Job Status: " + statusList.Item(i).InnerText);
 									Trace.WriteLine("-------------> Job ID: " + jobIDList.Item(i).InnerText);
 
-									if((String.Compare(statusList.Item(i).InnerText, COMPLETE_STATUS, true, CultureInfo.InvariantCulture) == 0) &&  (m_completedJobs.ContainsKey(jobIDList.Item(i).InnerText.ToString()) == false))
+									if((String.Compare(statusList.Item(i).InnerText, COMPLETE_STATUS, true, CultureInfo.InvariantCulture) == 0) &&  (m_completedJobs.ContainsKey(jobIDList.Item(i).InnerText) == false))
 									{
 
 										//Job is complete. Remember it so it is reported only once.
@@ -597,10 +597,10 @@ namespace IXVEVO.LG.AddIn
 				        
 						// A folder with any of these attributes is skipped together with
 						// everything under it.
-						if( ((int)FileAttributes.Hidden     & (int)folderInfo.Attributes) <= 0
-							&& ((int)FileAttributes.System     & (int)folderInfo.Attributes) <= 0
-							&& ((int)FileAttributes.Compressed & (int)folderInfo.Attributes) <= 0
-							&& ((int)FileAttributes.Temporary  & (int)folderInfo.Attributes) <= 0)
+						if( (folderInfo.Attributes & FileAttributes.Hidden) == 0
+							&& (folderInfo.Attributes & FileAttributes.System) == 0
+							&& (folderInfo.Attributes & FileAttributes.Compressed) == 0
+							&& (folderInfo.Attributes & FileAttributes.Temporary) == 0)
 						{
 			
 							if(ContainsImagesInFolders(itemFolder) == true)
@@ -952,7 +952,7 @@ namespace IXVEVO.LG.AddIn
 
 				string driveLetterPath = BuildDrivePath((int)driveIndex);
 
-				if(!(IsDriveInList(driveLetterPath.ToString())))
+				if(!(IsDriveInList(driveLetterPath)))
 				{
 					if(true == Directory.Exists(driveLetterPath) && ContainsImagesInFolders(driveLetterPath))
 					{
@@ -1271,9 +1271,7 @@ namespace IXVEVO.LG.AddIn
 			//string.
 				if(driveLetterPath != "" && driveLetterPath.Length > 0)
 				{
-					char[] driveLetterChar = driveLetterPath.ToCharArray();
-					int myDriveNum = Convert.ToInt32(driveLetterChar[0]) - 65;
-					return myDriveNum;
+					return Convert.ToInt32(driveLetterPath[0]) - 65;
 				}
 				else
 				{

@@ -115,7 +115,7 @@ namespace IXVEVO.LG.AddIn
 			
 			// Posted only after both names are registered, with this form's handle in wParam, so
 			// windows listening for HPZ_WND know where to post HPZ_DEVICE.
-			PostMessage ((IntPtr) HWND_BROADCAST, m_appMsgHwnd, Handle, (IntPtr)0);
+			PostMessage ((IntPtr) HWND_BROADCAST, m_appMsgHwnd, Handle, IntPtr.Zero);
 
 			Trace.WriteLine("HIDDEN FORM HPZ_DEVICE Handle Value: "+ Handle.ToString());		
 			Trace.WriteLine("HIDDEN FORM HPZ_DEVICE Message Value: "+ m_appMsg.ToString());		
